@@ -41,5 +41,15 @@ namespace CoveUnmanaged
             return key1;
 
         }
+
+        /// <summary>
+        /// HMAC-SHA512 of the whole stream under key, read from the stream's start.
+        /// </summary>
+        public static byte[] HashHMACSHA512(byte[] key, System.IO.Stream data)
+        {
+            data.Position = 0;
+            using (var hmac = new System.Security.Cryptography.HMACSHA512(key))
+                return hmac.ComputeHash(data);
+        }
     }
 }

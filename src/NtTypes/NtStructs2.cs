@@ -28,6 +28,19 @@ namespace CoveUnmanaged.NtTypes
             this.ChangeTimeFileTime     = *(Int64*)((byte*)(ptr) + 24);
             this.FileAttributesValue    = (FileAttributes)(*(uint*)((byte*)(ptr) + 32));
         }
+
+        unsafe public _NativeBuffer* ToNativeBufferNew()
+        {
+            _NativeBuffer* buffer = _NativeBuffer.New(40);
+            byte* ptr = _NativeBuffer.Data(buffer);
+
+            *(Int64*)((byte*)(ptr) +  0) = this.CreationTimeFileTime;
+            *(Int64*)((byte*)(ptr) +  8) = this.LastAccessTimeFileTime;
+            *(Int64*)((byte*)(ptr) + 16) = this.LastWriteTimeFileTime;
+            *(Int64*)((byte*)(ptr) + 24) = this.ChangeTimeFileTime;
+            *(uint*)((byte*)(ptr) + 32)  = (uint)this.FileAttributesValue;
+            return buffer;
+        }
     }
 
     /// <summary>
@@ -46,6 +59,13 @@ namespace CoveUnmanaged.NtTypes
 
             this.PriorityHint = (IoPriority)(*(uint*)((byte*)(ptr) +  0));
         }
+
+        unsafe public _NativeBuffer* ToNativeBufferNew()
+        {
+            _NativeBuffer* buffer = _NativeBuffer.New(4);
+            *(uint*)(_NativeBuffer.Data(buffer) + 0) = (uint)this.PriorityHint;
+            return buffer;
+        }
     }
 
     /// <summary>
@@ -63,6 +83,13 @@ namespace CoveUnmanaged.NtTypes
                 ));
 
             this.CurrentByteOffset = *(Int64*)((byte*) (ptr) + 0);
+        }
+
+        unsafe public _NativeBuffer* ToNativeBufferNew()
+        {
+            _NativeBuffer* buffer = _NativeBuffer.New(8);
+            *(Int64*)(_NativeBuffer.Data(buffer) + 0) = this.CurrentByteOffset;
+            return buffer;
         }
     }
 }

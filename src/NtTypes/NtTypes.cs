@@ -1,5 +1,6 @@
 // This file contains all managed types that are dependencies in the unmanaged code.
 
+global using FILE_INFORMATION_CLASS = CoveUnmanaged.NtTypes._FILE_INFORMATION_CLASS;
 using Microsoft.Win32.SafeHandles;
 using System;
 
@@ -17,6 +18,49 @@ namespace CoveUnmanaged.NtTypes
         Normal,
         High,
         Critical,
+    }
+
+    [Flags]
+    public enum FileAttributes : uint
+    {
+        None = 0x00000000,
+        Directory = 0x00000010,
+        Archive = 0x00000020
+    }
+
+    /// <summary>
+    /// The native information class numbers; FILE_INFORMATION_CLASS names the same type.
+    /// </summary>
+    public enum _FILE_INFORMATION_CLASS : uint
+    {
+        FileDirectoryInformation = 1,
+        FileFullDirectoryInformation = 2,
+        FileBothDirectoryInformation = 3,
+        FileBasicInformation = 4,
+        FileStandardInformation = 5,
+        FileInternalInformation = 6,
+        FileEaInformation = 7,
+        FileAccessInformation = 8,
+        FileNameInformation = 9,
+        FileRenameInformation = 10,
+        FileLinkInformation = 11,
+        FileNamesInformation = 12,
+        FileDispositionInformation = 13,
+        FilePositionInformation = 14,
+        FileModeInformation = 16,
+        FileAlignmentInformation = 17,
+        FileAllInformation = 18,
+        FileEndOfFileInformation = 20,
+        FileStreamInformation = 22,
+        FileObjectIdInformation = 29,
+        FileReparsePointInformation = 33,
+        FileNetworkOpenInformation = 34,
+        FileAttributeTagInformation = 35,
+        FileIdBothDirectoryInformation = 37,
+        FileIdFullDirectoryInformation = 38,
+        FileValidDataLengthInformation = 39,
+        FileShortNameInformation = 40,
+        FileIoPriorityHintInformation = 43
     }
 
     [Flags]
