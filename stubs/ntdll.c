@@ -304,7 +304,7 @@ static ULONG name_offset(ULONG class)
 
 static void put_entry(uint8_t *p, ULONG class, const struct statx *st, const uint16_t *name, size_t n)
 {
-    struct shortname *s = shortname(st, 0);
+    struct shortname *s;
     if (class == FileObjectIdInformation) {
         put64(p, (int64_t)st->stx_ino);
         put64(p + 8, (int64_t)makedev(st->stx_dev_major, st->stx_dev_minor));
@@ -325,7 +325,7 @@ static void put_entry(uint8_t *p, ULONG class, const struct statx *st, const uin
         put32(p + 56, attributes(st));
         put32(p + 60, (uint32_t)n * 2);
     }
-    if ((class == FileBothDirectoryInformation || class == FileIdBothDirectoryInformation) && s) {
+    if ((class == FileBothDirectoryInformation || class == FileIdBothDirectoryInformation) && (s = shortname(st, 0))) {
         p[68] = s->length * 2;
         memcpy(p + 70, s->name, s->length * 2);
     }
