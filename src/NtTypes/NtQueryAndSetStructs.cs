@@ -3,7 +3,7 @@ using System;
 namespace CoveUnmanaged.NtTypes
 {
     /// <summary>
-    /// Parses the four timestamps and the attributes. Only FromNative is shown here.
+    /// Parses and writes the four timestamps and the attributes.
     /// </summary>
     public struct FILE_BASIC_INFORMATION_MANAGED : IToNative, IFromNative
     {
