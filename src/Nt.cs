@@ -123,24 +123,24 @@ namespace CoveUnmanaged {
         /// The type of the second argument alone picks the overload, and so the information class
         /// sent. Each managed type is tied to exactly one class here.
         /// </summary>
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_VALID_DATA_LENGTH_INFORMATION_MANAGED FileValidDataLengthInformationManaged) { NtSetInformationFile(handle, FileValidDataLengthInformationManaged, _FILE_INFORMATION_CLASS.FileValidDataLengthInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_VALID_DATA_LENGTH_INFORMATION_MANAGED FileValidDataLengthInformationManaged) { NtSetInformationFile(handle, FileValidDataLengthInformationManaged, FILE_INFORMATION_CLASS.FileValidDataLengthInformation); }
         /// <summary>
         /// A FILE_NAME_INFORMATION_MANAGED passed here is sent as FileShortNameInformation. The
         /// query overload for this same type uses FileNameInformation instead, so the same type
         /// maps to different classes for set and query.
         /// </summary>
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_NAME_INFORMATION_MANAGED FileShortNameInformationManaged) { NtSetInformationFile(handle, FileShortNameInformationManaged, _FILE_INFORMATION_CLASS.FileShortNameInformation); }
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_RENAME_INFORMATION_MANAGED FileRenameInformationManaged) { NtSetInformationFile(handle, FileRenameInformationManaged, _FILE_INFORMATION_CLASS.FileRenameInformation); }
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_POSITION_INFORMATION_MANAGED FilePositionInformationManaged) { NtSetInformationFile(handle, FilePositionInformationManaged, _FILE_INFORMATION_CLASS.FilePositionInformation); }
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_LINK_INFORMATION_MANAGED FileLinkInformationManaged) { NtSetInformationFile(handle, FileLinkInformationManaged, _FILE_INFORMATION_CLASS.FileLinkInformation); }
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_IO_PRIORITY_HINT_INFORMATION_MANAGED FileIoPriorityHintInformationManaged) { NtSetInformationFile(handle, FileIoPriorityHintInformationManaged, _FILE_INFORMATION_CLASS.FileIoPriorityHintInformation); }
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_END_OF_FILE_INFORMATION_MANAGED FileEndOfFileInformationManaged) { NtSetInformationFile(handle, FileEndOfFileInformationManaged, _FILE_INFORMATION_CLASS.FileEndOfFileInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_NAME_INFORMATION_MANAGED FileShortNameInformationManaged) { NtSetInformationFile(handle, FileShortNameInformationManaged, FILE_INFORMATION_CLASS.FileShortNameInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_RENAME_INFORMATION_MANAGED FileRenameInformationManaged) { NtSetInformationFile(handle, FileRenameInformationManaged, FILE_INFORMATION_CLASS.FileRenameInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_POSITION_INFORMATION_MANAGED FilePositionInformationManaged) { NtSetInformationFile(handle, FilePositionInformationManaged, FILE_INFORMATION_CLASS.FilePositionInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_LINK_INFORMATION_MANAGED FileLinkInformationManaged) { NtSetInformationFile(handle, FileLinkInformationManaged, FILE_INFORMATION_CLASS.FileLinkInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_IO_PRIORITY_HINT_INFORMATION_MANAGED FileIoPriorityHintInformationManaged) { NtSetInformationFile(handle, FileIoPriorityHintInformationManaged, FILE_INFORMATION_CLASS.FileIoPriorityHintInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_END_OF_FILE_INFORMATION_MANAGED FileEndOfFileInformationManaged) { NtSetInformationFile(handle, FileEndOfFileInformationManaged, FILE_INFORMATION_CLASS.FileEndOfFileInformation); }
         /// <summary>
         /// Deletion goes through this disposition overload. As with every overload here, the
         /// information class comes from the argument's type, not from a separate flag.
         /// </summary>
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_DISPOSITION_INFORMATION_MANAGED FileDispositionInformationManaged) { NtSetInformationFile(handle, FileDispositionInformationManaged, _FILE_INFORMATION_CLASS.FileDispositionInformation); }
-        public static void NtSetInformationFile(SafeFileHandle handle, FILE_BASIC_INFORMATION_MANAGED FileBasicInformationManaged) { NtSetInformationFile(handle, FileBasicInformationManaged, _FILE_INFORMATION_CLASS.FileBasicInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_DISPOSITION_INFORMATION_MANAGED FileDispositionInformationManaged) { NtSetInformationFile(handle, FileDispositionInformationManaged, FILE_INFORMATION_CLASS.FileDispositionInformation); }
+        public static void NtSetInformationFile(SafeFileHandle handle, FILE_BASIC_INFORMATION_MANAGED FileBasicInformationManaged) { NtSetInformationFile(handle, FileBasicInformationManaged, FILE_INFORMATION_CLASS.FileBasicInformation); }
         private static unsafe int _ntLockFileValue = 0;
         private static unsafe int _ntUnlockFileValue = 0;
         private static unsafe int _ntQueryInformationFileValue = 0;
@@ -149,24 +149,24 @@ namespace CoveUnmanaged {
         /// and the number passed third. They have to change together, because the generic method is
         /// given all three and nothing else links them.
         /// </summary>
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_STREAMS_INFORMATION_MANAGED FileStreamsInformationManaged) { NtQueryInformationFile<FILE_STREAMS_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileStreamInformation, 32, out FileStreamsInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ALL_INFORMATION_MANAGED FileAllInformationManaged) { NtQueryInformationFile<FILE_ALL_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileAllInformation, 104, out FileAllInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_STANDARD_INFORMATION_MANAGED FileStandardInformationManaged) { NtQueryInformationFile<FILE_STANDARD_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileStandardInformation, 24, out FileStandardInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_POSITION_INFORMATION_MANAGED FilePositionInformationManaged) { NtQueryInformationFile<FILE_POSITION_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FilePositionInformation, 8, out FilePositionInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_NETWORK_OPEN_INFORMATION_MANAGED FileNetworkOpenInformationManaged) { NtQueryInformationFile<FILE_NETWORK_OPEN_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileNetworkOpenInformation, 56, out FileNetworkOpenInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_STREAMS_INFORMATION_MANAGED FileStreamsInformationManaged) { NtQueryInformationFile<FILE_STREAMS_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileStreamInformation, 32, out FileStreamsInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ALL_INFORMATION_MANAGED FileAllInformationManaged) { NtQueryInformationFile<FILE_ALL_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileAllInformation, 104, out FileAllInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_STANDARD_INFORMATION_MANAGED FileStandardInformationManaged) { NtQueryInformationFile<FILE_STANDARD_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileStandardInformation, 24, out FileStandardInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_POSITION_INFORMATION_MANAGED FilePositionInformationManaged) { NtQueryInformationFile<FILE_POSITION_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FilePositionInformation, 8, out FilePositionInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_NETWORK_OPEN_INFORMATION_MANAGED FileNetworkOpenInformationManaged) { NtQueryInformationFile<FILE_NETWORK_OPEN_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileNetworkOpenInformation, 56, out FileNetworkOpenInformationManaged); }
         /// <summary>
         /// FileNameInformation passes 8 and FileStreamInformation passes 32. Each type keeps its
         /// own fixed number, whatever the length of the names or streams being returned.
         /// </summary>
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_NAME_INFORMATION_MANAGED FileNameInformationManaged) { NtQueryInformationFile<FILE_NAME_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileNameInformation, 8, out FileNameInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_MODE_INFORMATION_MANAGED FileModeInformationManaged) { NtQueryInformationFile<FILE_MODE_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileModeInformation, 4, out FileModeInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_IO_PRIORITY_HINT_INFORMATION_MANAGED FileIoPriorityHintInformationManaged) { NtQueryInformationFile<FILE_IO_PRIORITY_HINT_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileIoPriorityHintInformation, 4, out FileIoPriorityHintInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_INTERNAL_INFORMATION_MANAGED FileInternalInformationManaged) { NtQueryInformationFile<FILE_INTERNAL_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileInternalInformation, 8, out FileInternalInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_EA_INFORMATION_MANAGED FileEaInformationManaged) { NtQueryInformationFile<FILE_EA_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileEaInformation, 4, out FileEaInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_BASIC_INFORMATION_MANAGED FileBasicInformationManaged) { NtQueryInformationFile<FILE_BASIC_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileBasicInformation, 40, out FileBasicInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ATTRIBUTE_TAG_INFORMATION_MANAGED FileAttributeTagInformationManaged) { NtQueryInformationFile<FILE_ATTRIBUTE_TAG_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileAttributeTagInformation, 8, out FileAttributeTagInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ALIGNMENT_INFORMATION_MANAGED FileAlignmentInformationManaged) { NtQueryInformationFile<FILE_ALIGNMENT_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileAlignmentInformation, 4, out FileAlignmentInformationManaged); }
-        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ACCESS_INFORMATION_MANAGED FileAccessInformationManaged) { NtQueryInformationFile<FILE_ACCESS_INFORMATION_MANAGED>(handle, _FILE_INFORMATION_CLASS.FileAccessInformation, 4, out FileAccessInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_NAME_INFORMATION_MANAGED FileNameInformationManaged) { NtQueryInformationFile<FILE_NAME_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileNameInformation, 8, out FileNameInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_MODE_INFORMATION_MANAGED FileModeInformationManaged) { NtQueryInformationFile<FILE_MODE_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileModeInformation, 4, out FileModeInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_IO_PRIORITY_HINT_INFORMATION_MANAGED FileIoPriorityHintInformationManaged) { NtQueryInformationFile<FILE_IO_PRIORITY_HINT_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileIoPriorityHintInformation, 4, out FileIoPriorityHintInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_INTERNAL_INFORMATION_MANAGED FileInternalInformationManaged) { NtQueryInformationFile<FILE_INTERNAL_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileInternalInformation, 8, out FileInternalInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_EA_INFORMATION_MANAGED FileEaInformationManaged) { NtQueryInformationFile<FILE_EA_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileEaInformation, 4, out FileEaInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_BASIC_INFORMATION_MANAGED FileBasicInformationManaged) { NtQueryInformationFile<FILE_BASIC_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileBasicInformation, 40, out FileBasicInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ATTRIBUTE_TAG_INFORMATION_MANAGED FileAttributeTagInformationManaged) { NtQueryInformationFile<FILE_ATTRIBUTE_TAG_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileAttributeTagInformation, 8, out FileAttributeTagInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ALIGNMENT_INFORMATION_MANAGED FileAlignmentInformationManaged) { NtQueryInformationFile<FILE_ALIGNMENT_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileAlignmentInformation, 4, out FileAlignmentInformationManaged); }
+        public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ACCESS_INFORMATION_MANAGED FileAccessInformationManaged) { NtQueryInformationFile<FILE_ACCESS_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileAccessInformation, 4, out FileAccessInformationManaged); }
         private static unsafe int _ntCloseValue = 0;
     }
 }

@@ -49,9 +49,9 @@ namespace CoveUnmanaged {
         [DllImport("ntdll")] private static unsafe extern int NtCreateFile(IntPtr* fileHandle, uint desiredAccess, OBJECT_ATTRIBUTES* objectAttributes, IO_STATUS_BLOCK* ioStatusBlock, long* allocationSize, uint fileAttributes, uint shareAccess, uint createDisposition, uint createOptions, void* eaBuffer, uint eaLength);
         [DllImport("ntdll")] private static unsafe extern int NtReadFile(SafeFileHandle fileHandle, IntPtr eventHandle, IntPtr apcRoutine, IntPtr apcContext, IO_STATUS_BLOCK* ioStatusBlock, byte* buffer, uint length, long* byteOffset, uint* key);
         [DllImport("ntdll")] private static unsafe extern int NtWriteFile(SafeFileHandle fileHandle, IntPtr eventHandle, IntPtr apcRoutine, IntPtr apcContext, IO_STATUS_BLOCK* ioStatusBlock, byte* buffer, uint length, long* byteOffset, uint* key);
-        [DllImport("ntdll")] private static unsafe extern int NtQueryDirectoryFile(SafeFileHandle fileHandle, IntPtr eventHandle, IntPtr apcRoutine, IntPtr apcContext, IO_STATUS_BLOCK* ioStatusBlock, byte* fileInformation, uint length, _FILE_INFORMATION_CLASS fileInformationClass, byte returnSingleEntry, UNICODE_STRING* fileName, byte restartScan);
-        [DllImport("ntdll")] private static unsafe extern int NtQueryInformationFile(SafeFileHandle fileHandle, IO_STATUS_BLOCK* ioStatusBlock, byte* fileInformation, uint length, _FILE_INFORMATION_CLASS fileInformationClass);
-        [DllImport("ntdll")] private static unsafe extern int NtSetInformationFile(SafeFileHandle fileHandle, IO_STATUS_BLOCK* ioStatusBlock, byte* fileInformation, uint length, _FILE_INFORMATION_CLASS fileInformationClass);
+        [DllImport("ntdll")] private static unsafe extern int NtQueryDirectoryFile(SafeFileHandle fileHandle, IntPtr eventHandle, IntPtr apcRoutine, IntPtr apcContext, IO_STATUS_BLOCK* ioStatusBlock, byte* fileInformation, uint length, FILE_INFORMATION_CLASS fileInformationClass, byte returnSingleEntry, UNICODE_STRING* fileName, byte restartScan);
+        [DllImport("ntdll")] private static unsafe extern int NtQueryInformationFile(SafeFileHandle fileHandle, IO_STATUS_BLOCK* ioStatusBlock, byte* fileInformation, uint length, FILE_INFORMATION_CLASS fileInformationClass);
+        [DllImport("ntdll")] private static unsafe extern int NtSetInformationFile(SafeFileHandle fileHandle, IO_STATUS_BLOCK* ioStatusBlock, byte* fileInformation, uint length, FILE_INFORMATION_CLASS fileInformationClass);
         [DllImport("ntdll")] private static unsafe extern int NtQueryFullAttributesFile(OBJECT_ATTRIBUTES* objectAttributes, byte* fileInformation);
 
         private static void ThrowOnFailure(string call, int status)
@@ -164,7 +164,7 @@ namespace CoveUnmanaged {
         /// <summary>
         /// Starts with the size given and doubles it while the status says the buffer is too small.
         /// </summary>
-        private static unsafe void NtQueryInformationFile<T>(SafeFileHandle handle, _FILE_INFORMATION_CLASS fileInformationClass, uint size, out T fileInformation) where T : struct, IFromNative
+        private static unsafe void NtQueryInformationFile<T>(SafeFileHandle handle, FILE_INFORMATION_CLASS fileInformationClass, uint size, out T fileInformation) where T : struct, IFromNative
         {
             IO_STATUS_BLOCK ioStatus;
             while (true)
@@ -190,7 +190,7 @@ namespace CoveUnmanaged {
             }
         }
 
-        private static unsafe void NtSetInformationFile(SafeFileHandle handle, IToNative fileInformation, _FILE_INFORMATION_CLASS fileInformationClass)
+        private static unsafe void NtSetInformationFile(SafeFileHandle handle, IToNative fileInformation, FILE_INFORMATION_CLASS fileInformationClass)
         {
             IO_STATUS_BLOCK ioStatus;
             _NativeBuffer* buffer = fileInformation.ToNativeBufferNew();

@@ -1,6 +1,5 @@
 // This file contains all managed types that are dependencies in the unmanaged code.
 
-global using FILE_INFORMATION_CLASS = CoveUnmanaged.NtTypes._FILE_INFORMATION_CLASS;
 using Microsoft.Win32.SafeHandles;
 using System;
 
@@ -29,9 +28,9 @@ namespace CoveUnmanaged.NtTypes
     }
 
     /// <summary>
-    /// The native information class numbers; FILE_INFORMATION_CLASS names the same type.
+    /// The native information class numbers.
     /// </summary>
-    public enum _FILE_INFORMATION_CLASS : uint
+    public enum FILE_INFORMATION_CLASS : uint
     {
         FileDirectoryInformation = 1,
         FileFullDirectoryInformation = 2,
