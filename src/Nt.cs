@@ -9,7 +9,6 @@ using CoveUnmanaged.NtTypes;
 namespace CoveUnmanaged {
     public partial class Nt
     {
-        private static unsafe int _ntCreateFileValue = 0;
         /// <summary>
         /// The overloads in this group take a standard access mask and a file-specific mask and OR
         /// them into the single uint that the core overload takes. For example, bits 0x1 and
@@ -54,7 +53,6 @@ namespace CoveUnmanaged {
         public static SafeFileHandle NtCreateFile(string path, GenericAccessMasks desiredGenericAccess, NtTypes.FileAttributes fileAttributes, NtTypes.FileShares shareAccess, CreateDispositions createDisposition, CreateOptions createOptions, out CreateInformation createInformation) { long? fileAllocationSize = null; return NtCreateFile(path, (uint)desiredGenericAccess, fileAllocationSize, fileAttributes, shareAccess, createDisposition, createOptions, out createInformation); }
         public static SafeFileHandle NtCreateFile(string path, GenericAccessMasks desiredGenericAccess, long? allocationSize, NtTypes.FileAttributes fileAttributes, NtTypes.FileShares shareAccess, CreateDispositions createDisposition, CreateOptions createOptions, out CreateInformation createInformation) { return NtCreateFile(path, (uint)desiredGenericAccess, allocationSize, fileAttributes, shareAccess, createDisposition, createOptions, out createInformation); }
 
-        private static unsafe int _ntQueryDirectoryFileValue = 0;
         /// <summary>
         /// The element type of the out parameter alone decides which overload runs, and so which
         /// information class is requested. The generic call receives the type and the class as
@@ -82,7 +80,6 @@ namespace CoveUnmanaged {
         public static void NtQueryDirectoryFile(SafeFileHandle handle, [MarshalAs(UnmanagedType.U1)] bool singleEntry, string fileName, [MarshalAs(UnmanagedType.U1)] bool restartScan, out IEnumerable<FILE_DIRECTORY_INFORMATION_MANAGED> FileDirectoryInformationsManaged) { NtQueryDirectoryFile<FILE_DIRECTORY_INFORMATION_MANAGED>(handle, singleEntry, fileName, restartScan, 0xfffe, FILE_INFORMATION_CLASS.FileDirectoryInformation, out FileDirectoryInformationsManaged); }
         public static void NtQueryDirectoryFile(SafeFileHandle handle, [MarshalAs(UnmanagedType.U1)] bool singleEntry, string fileName, [MarshalAs(UnmanagedType.U1)] bool restartScan, out IEnumerable<FILE_BOTH_DIR_INFORMATION_MANAGED> FileBothDirInformationsManaged) { NtQueryDirectoryFile<FILE_BOTH_DIR_INFORMATION_MANAGED>(handle, singleEntry, fileName, restartScan, 0xfffe, FILE_INFORMATION_CLASS.FileBothDirectoryInformation, out FileBothDirInformationsManaged); }
 
-        private static unsafe int _ntReadFileValue = 0;
         /// <summary>
         /// The read always targets the whole array, from index 0 up to buffer.Length. A null offset
         /// is forwarded, so no explicit position is given. A null buffer throws
@@ -96,7 +93,6 @@ namespace CoveUnmanaged {
         /// </summary>
         public static void NtReadFile(SafeFileHandle handle, byte[] buffer, long byteOffset, out int BytesRead) { long? fileOffset = byteOffset; NtReadFile(handle, buffer, 0, buffer.Length, fileOffset, out BytesRead); }
 
-        private static unsafe int _ntWriteFileValue = 0;
         /// <summary>
         /// The write always sends the whole array, from index 0 up to buffer.Length, with a null
         /// offset. A null buffer throws NullReferenceException here, before anything is forwarded.
@@ -107,9 +103,6 @@ namespace CoveUnmanaged {
         /// than null.
         /// </summary>
         public static void NtWriteFile(SafeFileHandle handle, byte[] buffer, long byteOffset) { long? fileOffset = byteOffset; NtWriteFile(handle, buffer, 0, buffer.Length, fileOffset); }
-        private static unsafe int _ntFlushBuffersFileExValue = 0;
-        private static unsafe int _ntFlushBuffersFileValue = 0;
-        private static unsafe int _ntQueryFullAttributesFileValue = 0;
         /// <summary>
         /// Returns true only when the query returns without throwing. Every exception type is
         /// caught, so false does not say whether the path was missing, access was refused or the
@@ -118,7 +111,6 @@ namespace CoveUnmanaged {
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)] public static bool TryNtQueryFullAttributesFile(string path, out FILE_NETWORK_OPEN_INFORMATION_MANAGED FileNetworkOpenInformationManaged) { try { NtQueryFullAttributesFile(path, out FileNetworkOpenInformationManaged); return true; } catch (Exception) { @FileNetworkOpenInformationManaged = default(FILE_NETWORK_OPEN_INFORMATION_MANAGED); return false; } }
 
-        private static unsafe int _ntSetInformationFileValue = 0;
         /// <summary>
         /// The type of the second argument alone picks the overload, and so the information class
         /// sent. Each managed type is tied to exactly one class here.
@@ -141,9 +133,6 @@ namespace CoveUnmanaged {
         /// </summary>
         public static void NtSetInformationFile(SafeFileHandle handle, FILE_DISPOSITION_INFORMATION_MANAGED FileDispositionInformationManaged) { NtSetInformationFile(handle, FileDispositionInformationManaged, FILE_INFORMATION_CLASS.FileDispositionInformation); }
         public static void NtSetInformationFile(SafeFileHandle handle, FILE_BASIC_INFORMATION_MANAGED FileBasicInformationManaged) { NtSetInformationFile(handle, FileBasicInformationManaged, FILE_INFORMATION_CLASS.FileBasicInformation); }
-        private static unsafe int _ntLockFileValue = 0;
-        private static unsafe int _ntUnlockFileValue = 0;
-        private static unsafe int _ntQueryInformationFileValue = 0;
         /// <summary>
         /// Each query overload fixes three things together: the managed type, the information class
         /// and the number passed third. They have to change together, because the generic method is
@@ -167,6 +156,5 @@ namespace CoveUnmanaged {
         public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ATTRIBUTE_TAG_INFORMATION_MANAGED FileAttributeTagInformationManaged) { NtQueryInformationFile<FILE_ATTRIBUTE_TAG_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileAttributeTagInformation, 8, out FileAttributeTagInformationManaged); }
         public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ALIGNMENT_INFORMATION_MANAGED FileAlignmentInformationManaged) { NtQueryInformationFile<FILE_ALIGNMENT_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileAlignmentInformation, 4, out FileAlignmentInformationManaged); }
         public static void NtQueryInformationFile(SafeFileHandle handle, out FILE_ACCESS_INFORMATION_MANAGED FileAccessInformationManaged) { NtQueryInformationFile<FILE_ACCESS_INFORMATION_MANAGED>(handle, FILE_INFORMATION_CLASS.FileAccessInformation, 4, out FileAccessInformationManaged); }
-        private static unsafe int _ntCloseValue = 0;
     }
 }
