@@ -16,7 +16,7 @@ namespace CoveUnmanaged
             byte[] lastHmac;
 
             var prk = HashHMACSHA512(salt, new System.IO.MemoryStream(key));
-            var blockCount = System.Math.Ceiling((double)desiredKeyLength / 64.0);
+            var blockCount = System.Math.Ceiling(desiredKeyLength / 64.0);
             var memoryStream = new System.IO.MemoryStream();
             lastHmac = new byte[0];
 
@@ -36,9 +36,7 @@ namespace CoveUnmanaged
                 memoryStream.Write(lastHmac, 0, (int)Math.Min(desiredKeyLength - memoryStream.Length, lastHmac.Length));
             }
 
-            var key1 = memoryStream.ToArray();
-
-            return key1;
+            return memoryStream.ToArray();
 
         }
 
