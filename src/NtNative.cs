@@ -90,7 +90,7 @@ namespace CoveUnmanaged {
                 ThrowOnFailure("NtCreateFile", NtCreateFile(&handle, desiredAccess, &objectAttributes, &ioStatus, allocationSize.HasValue ? &size : null,
                     (uint)fileAttributes, (uint)shareAccess, (uint)createDisposition, (uint)createOptions, null, 0));
             }
-            createInformation = (CreateInformation)(ulong)ioStatus.Information;
+            createInformation = (CreateInformation)ioStatus.Information;
             return new SafeFileHandle(handle, true);
         }
 

@@ -32,7 +32,7 @@ namespace CoveUnmanaged.NtTypes
         unsafe public _NativeBuffer* ToNativeBufferNew()
         {
             _NativeBuffer* buffer = _NativeBuffer.New(40);
-            byte* ptr = _NativeBuffer.Data(buffer);
+            void* ptr = _NativeBuffer.Data(buffer);
 
             *(Int64*)((byte*)(ptr) +  0) = this.CreationTimeFileTime;
             *(Int64*)((byte*)(ptr) +  8) = this.LastAccessTimeFileTime;

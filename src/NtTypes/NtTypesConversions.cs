@@ -64,7 +64,7 @@ namespace CoveUnmanaged.NtTypes
         unsafe public _NativeBuffer* ToNativeBufferNew()
         {
             _NativeBuffer* buffer = _NativeBuffer.New(4 + (uint)this.FileName.Length * 2);
-            byte* ptr = _NativeBuffer.Data(buffer);
+            void* ptr = _NativeBuffer.Data(buffer);
 
             *(uint*)((byte*)(ptr) + 0) = (uint)this.FileName.Length * 2;
             fixed (char* name = this.FileName)
@@ -82,7 +82,7 @@ namespace CoveUnmanaged.NtTypes
         unsafe public _NativeBuffer* ToNativeBufferNew()
         {
             _NativeBuffer* buffer = _NativeBuffer.New(20 + (uint)this.FileName.Length * 2);
-            byte* ptr = _NativeBuffer.Data(buffer);
+            void* ptr = _NativeBuffer.Data(buffer);
 
             *(byte*)((byte*)(ptr) + 0)    = (byte)(this.ReplaceIfExists ? 1 : 0);
             *(IntPtr*)((byte*)(ptr) + 8)  = this.RootDirectory == null ? IntPtr.Zero : this.RootDirectory.DangerousGetHandle();
