@@ -362,7 +362,7 @@ namespace CoveUnmanaged.NtTypes
                     "Buffer length is {0}, but need at least {1}.", length,
                     12));
 
-            this.FileReference = *(Int64*)(ptr) + 0;
+            this.FileReference = *(Int64*)((byte*)(ptr) + 0);
             this.Tag           = *(UInt32*)((byte*)(ptr) + 8);
         }
     }
